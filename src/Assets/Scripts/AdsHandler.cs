@@ -161,6 +161,7 @@ public class AdsHandler : MonoBehaviour {
     private void didCloseInterstitial (ChartboostSDK.CBLocation location) 
     {
         onAdsDisplayDone (AdsTypes.CBINTERSTITIAL);
+        isCBInterstialLoaded = false;
         CBCache ();
     }
 
@@ -178,6 +179,7 @@ public class AdsHandler : MonoBehaviour {
     private void didCloseRewardedVideo (ChartboostSDK.CBLocation location) 
     {
         onAdsDisplayDone (AdsTypes.CBVIDEO);
+        isCBVideoLoaded = false;
         CBCache ();
     }
 
