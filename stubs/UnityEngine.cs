@@ -67,7 +67,7 @@ namespace UnityEngine
 
         public void SendMessage (string methodName, object value)
         {
-            foreach (var component in components.ToList ())
+            foreach (var component in components)
             {
                 component.Call (methodName, value);
             }
