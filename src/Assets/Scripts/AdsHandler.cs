@@ -72,7 +72,7 @@ public class AdsHandler : MonoBehaviour {
 
         ShowAllVideoAdds ();
 
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
     }
 
     private void AdsCacheDone (AdsTypes myAdsTypes)
